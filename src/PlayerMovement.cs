@@ -67,7 +67,7 @@ public class PlayerMovement : MonoBehaviour
             var i = x.ReadValue<Vector2>();
             Movement = i;
         };
-        input.Player.Roll.performed += _ => { };
+        input.Player.Roll.performed += _ => Roll();
         input.Player.Run.started += _ => running = true;
         input.Player.Run.canceled += _ => running = false;
 
