@@ -1,5 +1,4 @@
-// The start: builds the scene as the editor would, then plays the player loop from commands read
-// on standard input, one a line.
+// The start: builds the scene as the editor would, then plays the player loop from input commands.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -12,7 +11,6 @@ using Object = UnityEngine.Object;
 
 public static class Scene
 {
-    // Ends any running scene and builds the game's scene and assets in its place.
     public static void Build()
     {
         Engine.Clear();
@@ -108,12 +106,12 @@ public static class Program
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         Scene.Build();
         Engine.Run(1);
-        var baseMap = TileCorrector.Instance.baseTilemap;
-        for (int i = 0; i < baseMap.transform.parent.childCount; i++)
+        var grid = TileCorrector.Instance.baseTilemap.transform.parent;
+        for (int i = 1; i < grid.childCount; i++)
         {
-            var map = baseMap.transform.parent.GetChild(i).GetComponent<Tilemap>();
-            var counts = Enumerable.Range(0, 200).Select(c => map.GetTile(new(c % 20, c / 20, 0))).Where(t => t != null).GroupBy(t => t.name).Select(g => $"{g.Key} {g.Count()}");
-            if (map != baseMap) Console.WriteLine($"{map.gameObject.name}: {string.Join(", ", counts)}");
+            var map = grid.GetChild(i).GetComponent<Tilemap>();
+            var tiles = Enumerable.Range(0, 200).Select(c => map.GetTile(new(c % 20, c / 20, 0))?.name).OfType<string>();
+            Console.WriteLine($"{map.gameObject.name}: {string.Join(", ", tiles.GroupBy(t => t).Select(g => $"{g.Key} {g.Count()}"))}");
         }
 
         for (string line; (line = Console.ReadLine()) != null;)

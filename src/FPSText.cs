@@ -24,6 +24,8 @@ public class FPSText : MonoBehaviour
         text = GetComponent<TextMeshProUGUI>();
         StartCoroutine(UpdateFpsText());
     }
+
+    void OnDestroy() => input?.Disable();
     IEnumerator UpdateFpsText()
     {
         while (true)

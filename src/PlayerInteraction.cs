@@ -31,6 +31,8 @@ public class PlayerInteraction : MonoBehaviour
         };
     }
 
+    void OnDestroy() => input?.Disable();
+
     List<Interactable> touching = new();
     private void OnTriggerEnter2D(Collider2D collision)
     {

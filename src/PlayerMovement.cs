@@ -20,6 +20,7 @@ public class PlayerMovement : MonoBehaviour
     PlayerStateManager state;
 
     Tween roll, knock, move;
+    Action onClose, onStats;
 
     public const float SPEED = 3f;
     /// <summary>
@@ -71,7 +72,7 @@ public class PlayerMovement : MonoBehaviour
         input.Player.Run.started += _ => running = true;
         input.Player.Run.canceled += _ => running = false;
 
-        VoidPortalMenu.OnClose += () =>
+        VoidPortalMenu.OnClose += onClose = () =>
         {
             visuals.Trigger("Spawn");
             inVoid = false;
@@ -79,7 +80,7 @@ public class PlayerMovement : MonoBehaviour
 
         // Agility is cached and refreshed whenever inventory stats change.
         agility = Inventory.GetStat("Agility").Level;
-        Inventory.UpdateStats += () => agility = Inventory.GetStat("Agility").Level;
+        Inventory.UpdateStats += onStats = () => agility = Inventory.GetStat("Agility").Level;
 
         initialized = true;
         if(spawnOnStart) Spawn();
@@ -162,6 +163,13 @@ public class PlayerMovement : MonoBehaviour
 
     private void OnDisable() 
     {
+    }
+
+    void OnDestroy()
+    {
+        input?.Disable();
+        VoidPortalMenu.OnClose -= onClose;
+        Inventory.UpdateStats -= onStats;
     }
 
     public void Freeze(bool a)

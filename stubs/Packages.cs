@@ -22,11 +22,7 @@ namespace UnityEngine.Tilemaps
 
         public TileBase GetTile(Vector3Int position) => cells.GetValueOrDefault(position);
 
-        public void SetTile(Vector3Int position, TileBase tile)
-        {
-            if (tile is null) cells.Remove(position);
-            else cells[position] = tile;
-        }
+        public void SetTile(Vector3Int position, TileBase tile) => cells[position] = tile;
 
         public Vector3Int origin => new(cells.Keys.Min(p => p.x), cells.Keys.Min(p => p.y), 0);
         public Vector3Int size => new(cells.Keys.Max(p => p.x) - origin.x + 1, cells.Keys.Max(p => p.y) - origin.y + 1, 1);
@@ -52,8 +48,7 @@ namespace UnityEngine.InputSystem
         public void Enable() => enabled = true;
         public void Disable() => enabled = false;
 
-        // The device's part: presses and releases every enabled action of that name.
-        // Each gives whether any action of that name was enabled.
+        // The device's part; each gives whether an enabled action of that name took it.
         public static bool Press(string name, object value = null) => Enabled(name, a =>
         {
             a.started?.Invoke(new(value));

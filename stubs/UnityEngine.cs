@@ -7,7 +7,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using DG.Tweening.Core;
-using UnityEngine.InputSystem;
 
 namespace UnityEngine
 {
@@ -17,7 +16,7 @@ namespace UnityEngine
         internal bool destroyed;
         internal virtual bool Dead => destroyed;
 
-        // A destroyed object compares equal to null, as in Unity.
+        // Destroyed objects equal null, as in Unity.
         public static bool operator ==(Object a, Object b) => a is null || a.Dead ? b is null || b.Dead : ReferenceEquals(a, b);
         public static bool operator !=(Object a, Object b) => !(a == b);
 
@@ -153,7 +152,7 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public static Camera main => Object.FindObjectOfType<Camera>();
+        public static Camera main => FindObjectOfType<Camera>();
     }
 
     public class SpriteRenderer : Behaviour { }
@@ -232,7 +231,6 @@ namespace UnityEngine
             .Where(c => (layerMask & 1 << c.gameObject.layer) != 0 && c.Touches(point, radius)).ToArray();
     }
 
-    // Nothing is drawn here.
     public static class Gizmos
     {
         public static Color color { get; set; }
@@ -312,7 +310,7 @@ namespace UnityEngine
             for (int i = 0; i < frames; i++)
             {
                 Time.time += Time.deltaTime;
-                // Scripts added since the last frame wake now, after the scene has set their fields.
+                // New scripts wake after the scene has set their fields.
                 var fresh = All<MonoBehaviour>().Where(b => !b.awoken).ToList();
                 foreach (var b in fresh)
                 {
@@ -340,13 +338,13 @@ namespace UnityEngine
 
         public static void Clear()
         {
+            foreach (var b in All<MonoBehaviour>().ToList()) Send(b, "OnDestroy");
             objects.ForEach(o => o.destroyed = true);
             objects.Clear();
             routines.Clear();
             touching.Clear();
             TweenManager.tweens.Clear();
             Resources.assets.Clear();
-            InputAction.all.Clear();
             Time.deltaTime = 0.02f;
         }
 

@@ -8,8 +8,6 @@ using UnityEngine.Tilemaps;
 using Xunit;
 using Object = UnityEngine.Object;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 public class GameTests
 {
     static readonly Vector2 Right = new(1, 0), Up = new(0, 1);
@@ -165,6 +163,11 @@ public class GameTests
         player.transform.position = new(2, 3.5f, 0);
         Engine.Run(20);
         Assert.InRange(interaction.promptGroup.alpha, 0, 0.1f);
+        Mv.inVoid = true;
+        Scene.Build();
+        Object.FindObjectOfType<VoidPortalMenu>().Close();
+        Press("Roll");
+        Assert.Equal((true, true), (Mv.inVoid, Mv.canRoll));
     }
 
     [Theory]
