@@ -33,20 +33,15 @@ namespace UnityEngine.InputSystem
 {
     public class InputAction
     {
-        internal static readonly List<InputAction> all = new();
+        static readonly HashSet<InputAction> enabled = new();
         readonly string name;
-        bool enabled;
 
         public event Action<CallbackContext> started, performed, canceled;
 
-        public InputAction(string name)
-        {
-            this.name = name;
-            all.Add(this);
-        }
+        public InputAction(string name) => this.name = name;
 
-        public void Enable() => enabled = true;
-        public void Disable() => enabled = false;
+        public void Enable() => enabled.Add(this);
+        public void Disable() => enabled.Remove(this);
 
         // The device's part; each gives whether an enabled action of that name took it.
         public static bool Press(string name, object value = null) => Enabled(name, a =>
@@ -59,7 +54,7 @@ namespace UnityEngine.InputSystem
 
         static bool Enabled(string name, Action<InputAction> act)
         {
-            var actions = all.Where(a => a.enabled && a.name == name).ToList();
+            var actions = enabled.Where(a => a.name == name).ToList();
             actions.ForEach(act);
             return actions.Count > 0;
         }
