@@ -32,7 +32,7 @@ public class FPSText : MonoBehaviour
         {
             // Uses unscaled delta so pausing or slow motion doesn't skew the reading; the value is
             // one frame's rate, e.g. 0.016s gives 62.
-            text.text = string.Format("{0}", (int)(1f / Time.unscaledDeltaTime));
+            text.text = $"{(int)(1f / Time.unscaledDeltaTime)}";
             // Scaled time, so a zero timeScale stalls updates.
             yield return new WaitForSeconds(.1f);
         }
