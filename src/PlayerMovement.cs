@@ -65,8 +65,7 @@ public class PlayerMovement : MonoBehaviour
         input.Player.Move.performed += x => {
             // Input arriving before the spawn is dropped, so Movement keeps its last value.
             if(!spawned) return;
-            var i = x.ReadValue<Vector2>();
-            Movement = i;
+            Movement = x.ReadValue<Vector2>();
         };
         input.Player.Roll.performed += _ => Roll();
         input.Player.Run.started += _ => running = true;
