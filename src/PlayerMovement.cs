@@ -171,10 +171,10 @@ public class PlayerMovement : MonoBehaviour
         Inventory.UpdateStats -= onStats;
     }
 
-    public void Freeze(bool a)
+    public void Freeze(bool freeze)
     {
-        frozen = a;
-        if(a)
+        frozen = freeze;
+        if(freeze)
         {
             rb.velocity = Vector2.zero;
             visuals.SetSwim(false);

@@ -41,13 +41,13 @@ public class PlayerVisuals : MonoBehaviour
         if(dir.y != 0)  anim.SetFloat("Y", dir.y);
     }
 
-    public void SetSwim(bool a) => anim.SetBool("Swim", a);
+    public void SetSwim(bool swim) => anim.SetBool("Swim", swim);
     public void Dmg() => anim.SetTrigger("Damaged");
     public void Roll() => anim.SetTrigger("Roll");
-    public void RollSPD(float f) => anim.SetFloat("RollSPD", f);
+    public void RollSPD(float speed) => anim.SetFloat("RollSPD", speed);
     public void Spawn() => anim.SetTrigger("Spawn");
 
-    public void ShowRenderer(bool a) => sr.enabled = a;
+    public void ShowRenderer(bool show) => sr.enabled = show;
 
     public void Trigger(string trig)
     {
