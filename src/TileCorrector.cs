@@ -81,8 +81,7 @@ public class TileCorrector : MonoBehaviour
             {
                 for (int x = 0; x < localSize.x; x++)
                 {
-                    Tile
-                        b = (Tile)baseTilemap.GetTile(new(localOrigin.x + x, localOrigin.y + y, 0));
+                    Tile b = (Tile)baseTilemap.GetTile(new(localOrigin.x + x, localOrigin.y + y, 0));
                     Vector3Int position = new(localOrigin.x + x, localOrigin.y + y, 0);
 
                     // Water cells are left empty on every generated map.
