@@ -91,11 +91,11 @@ public class TileCorrector : MonoBehaviour
 
                     // Picks the first layer with a biome whose table contains this tile; table is
                     // set by that same search.
-                    var layer = tileLayers.Find(x => x.biome.Find(y =>
+                    var layer = tileLayers.Find(l => l.biome.Find(biome =>
                     {
-                        if(y.table.items.Any(x => x.item == b))
+                        if(biome.table.items.Any(drop => drop.item == b))
                         {
-                            table = y.table;
+                            table = biome.table;
                             return true;
                         }
                         else return false;
