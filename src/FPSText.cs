@@ -26,6 +26,7 @@ public class FPSText : MonoBehaviour
     }
 
     void OnDestroy() => input?.Disable();
+
     IEnumerator UpdateFpsText()
     {
         while (true)
